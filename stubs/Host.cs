@@ -66,7 +66,7 @@ namespace StandIn {
 		public static void NameLayer(int layer, string name) => layers[name] = layer;
 
 		internal static void Call(MonoBehaviour m, string name, params object[] args) {
-			m?.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(m, args.Length == 0 ? null : args);
+			m?.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(m, args);
 		}
 	}
 }

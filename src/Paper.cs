@@ -302,12 +302,13 @@ public class Paper : MonoBehaviour {
 					// Index 0 is always the lower half and index 1 the upper half.
 					// ProcessCutThrough and ProcessJoint rely on this order.
 					for (int i = 0; i<2; i++) {
+						GameObject halfPrefab = prefab;
 						if (i==0 && preferedPrefabLower!=null) {
-							prefab = preferedPrefabLower;
+							halfPrefab = preferedPrefabLower;
 						} else if (i==1 && preferedPrefabUpper!=null) {
-							prefab = preferedPrefabUpper;
+							halfPrefab = preferedPrefabUpper;
 						}
-						GameObject child = Instantiate(prefab);
+						GameObject child = Instantiate(halfPrefab);
 						child.GetComponent<Paper>().parentPaper = this;
 						childPaper.Add(child.GetComponent<Paper>());
 						child.GetComponent<Collider2D>().sharedMaterial = GetComponent<Collider2D>().sharedMaterial;
@@ -357,7 +358,7 @@ public class Paper : MonoBehaviour {
 					childPaper[0].Init(new Vector3(size.x, a), uv0, new Vector2(uv1.x, uv0.y + (uv1.y - uv0.y) * a / size.y), false, true);
 					realLength = childPaper[0].Cut(pos, length);
 					childPaper[1].Init(new Vector3(size.x, b), new Vector2(uv0.x, uv0.y + (uv1.y - uv0.y) * a / size.y), uv1, false, true);
-					realLength = Mathf.Min(childPaper[1].Cut(pos, length));
+					realLength = Mathf.Min(realLength, childPaper[1].Cut(pos, length));
 					
 					if (alwaysCutThrough) {
 						ProcessCutThrough();
@@ -459,9 +460,13 @@ public class Paper : MonoBehaviour {
 	public Vector2 uv0 = new Vector2(0, 0);
 	public Vector2 uv1 = new Vector2(1, 1);
 
+	Mesh mesh;
+
 	void BuildMesh() {
 		MeshFilter f = GetComponent<MeshFilter>();
-		Mesh mesh = new Mesh();
+		if (mesh == null) {
+			mesh = new Mesh();
+		}
 		f.sharedMesh = mesh;
 		triangles = new List<int>();
 		vertices = new List<Vector3>();

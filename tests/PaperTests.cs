@@ -44,6 +44,7 @@ public class PaperTests {
 		Paper sheet = Scene.Build();
 		Frame(1f, 1.3f, false);
 		Assert.Equal(8, Vertices(sheet));
+		Mesh mesh = sheet.GetComponent<MeshFilter>().sharedMesh;
 
 		// Top right: 4 - 3 + 1.5 = 2.5 cut; particles at x 1 and 2.5.
 		Frame(1f, 1.3f);
@@ -55,6 +56,8 @@ public class PaperTests {
 		// The top right corner keeps its priority on the left side: 4 - 1 + 1.5.
 		Frame(-1f, 1.3f);
 		Assert.Equal(-2.25f, Box(sheet).offset.x, 3);
+		// Each cut rebuilds the sheet's one mesh.
+		Assert.Same(mesh, sheet.GetComponent<MeshFilter>().sharedMesh);
 	}
 
 	[Fact]
@@ -85,6 +88,16 @@ public class PaperTests {
 		Assert.Equal(2, Scene.Particles());
 		Assert.False(sheet.GetComponent<MeshRenderer>().enabled);
 		Assert.False(sheet.GetComponent<Collider2D>().enabled);
+
+		// A lower half that refuses the cut: only it comes from its prefab, and the cut length is
+		// the shorter of the two halves.
+		sheet = Scene.Build();
+		GameObject lower = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Paper"));
+		lower.GetComponent<Paper>().cutLevel = 2;
+		Host.RegisterAsset("Lower", lower);
+		sheet.preferedPrefabLower = lower;
+		Assert.Equal(0f, sheet.Cut(new Vector3(-1f, -0.5f), 3f));
+		Assert.Equal(new[] { "Paper(Clone)(Clone)", "Paper(Clone)" }, Halves(sheet).Select(p => p.gameObject.name));
 	}
 
 	[Fact]

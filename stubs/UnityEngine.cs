@@ -182,7 +182,6 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public static float Min(float a, float b) => Math.Min(a, b);
-		public static float Min(params float[] values) => values.Min();
 		public static float Max(float a, float b) => Math.Max(a, b);
 	}
 

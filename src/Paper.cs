@@ -80,7 +80,7 @@ public class Paper : MonoBehaviour {
 		Init(size, uv0, uv1);
 	}
 	[ContextMenu("InitAutoSize %g")]
-	void InitAutoSizee() {
+	void InitAutoSize() {
 		// Converts pixels to world units at 100 pixels per unit.
 		size = new Vector3(sprite.textureRect.width / 100f, sprite.textureRect.height / 100f);
 		Init(size, uv0, uv1);
@@ -390,11 +390,11 @@ public class Paper : MonoBehaviour {
 							// The solid collider keeps the uncut width on the far side. With
 							// size.x 4 and a cut of 1 from the left, its width is 3 and its offset
 							// 0.5.
-							collider.size = new Vector2(size.x - totalLenght, collider.size.y);
-							collider.offset = new Vector2(totalLenght + (size.x - totalLenght) / 2f - size.x / 2f, collider.offset.y);
+							collider.size = new Vector2(size.x - totalLength, collider.size.y);
+							collider.offset = new Vector2(totalLength + (size.x - totalLength) / 2f - size.x / 2f, collider.offset.y);
 						} else if (currentCutPos==CutPos.TopRight || currentCutPos==CutPos.BottomRight) {
-							collider.size = new Vector2(size.x - totalLenght, collider.size.y);
-							collider.offset = new Vector2((size.x - totalLenght) / 2f - size.x / 2f, collider.offset.y);
+							collider.size = new Vector2(size.x - totalLength, collider.size.y);
+							collider.offset = new Vector2((size.x - totalLength) / 2f - size.x / 2f, collider.offset.y);
 						}
 					}
 				}
@@ -405,7 +405,7 @@ public class Paper : MonoBehaviour {
 	}
 	private float addLength;
 	private CutPos currentCutPos;
-	private float totalLenght;
+	private float totalLength;
 	public class CutData {
 		public CutPos cutPos;
 		public float length;
@@ -414,11 +414,11 @@ public class Paper : MonoBehaviour {
 	// 切った長さを返す
 	public float Cut(CutPos cutPos, float length) {
 		float fullLength = length;
-		totalLenght = length;
+		totalLength = length;
 
-		float parellel = 0f;
+		float previousParallel = 0f;
 		if (cutsParallel.ContainsKey(cutPos)) {
-			parellel = cutsParallel[cutPos];
+			previousParallel = cutsParallel[cutPos];
 		}
 
 		if (cuts.ContainsKey(cutPos)) {
@@ -441,7 +441,7 @@ public class Paper : MonoBehaviour {
 		// The slant start for this corner only moves forward. It is drawn between its last value
 		// and the larger of that value plus 0.05 or 80% of the clamped length. With a length of 2
 		// and no earlier cut, it is drawn from 0 to 1.6.
-		float parallel = UnityEngine.Random.Range(parellel, Mathf.Max(parellel+0.05f, length*0.8f));
+		float parallel = UnityEngine.Random.Range(previousParallel, Mathf.Max(previousParallel+0.05f, length*0.8f));
 
 		cutsParallel[cutPos] = parallel;
 		cuts[cutPos] = length;

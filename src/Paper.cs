@@ -344,20 +344,19 @@ public class Paper : MonoBehaviour {
 					GetComponent<MeshRenderer>().enabled = false;
 					GetComponent<Collider2D>().enabled = false;
 
-					// a is the height below the cut and b the height above it. With size.y 4,
-					// centre y 0 and cut y -1, a is 1 and b is 3, so child 0 is centred at -1.5
-					// and child 1 at 0.5.
-					float a = pos.y - (transform.position.y - size.y / 2f);
-					float b = transform.position.y + (size.y / 2f) - pos.y;
-					childPaper[0].transform.position = transform.position + new Vector3(0, -size.y / 2f + a / 2f);
-					childPaper[1].transform.position = transform.position + new Vector3(0, -size.y / 2f + a + b / 2f);
+					// With size.y 4, centre y 0 and cut y -1, lowerHeight is 1 and upperHeight 3,
+					// so child 0 is centred at -1.5 and child 1 at 0.5.
+					float lowerHeight = pos.y - (transform.position.y - size.y / 2f);
+					float upperHeight = transform.position.y + (size.y / 2f) - pos.y;
+					childPaper[0].transform.position = transform.position + new Vector3(0, -size.y / 2f + lowerHeight / 2f);
+					childPaper[1].transform.position = transform.position + new Vector3(0, -size.y / 2f + lowerHeight + upperHeight / 2f);
 					childPaper[0].GetComponent<MeshRenderer>().sharedMaterial = GetComponent<MeshRenderer>().sharedMaterial;
 					childPaper[1].GetComponent<MeshRenderer>().sharedMaterial = GetComponent<MeshRenderer>().sharedMaterial;
-					// The UV split point is the same fraction a/size.y of the texture, so the two
-					// halves show adjacent parts of one image.
-					childPaper[0].Init(new Vector3(size.x, a), uv0, new Vector2(uv1.x, uv0.y + (uv1.y - uv0.y) * a / size.y), false, true);
+					// The UV split point is the same fraction lowerHeight/size.y of the texture, so
+					// the two halves show adjacent parts of one image.
+					childPaper[0].Init(new Vector3(size.x, lowerHeight), uv0, new Vector2(uv1.x, uv0.y + (uv1.y - uv0.y) * lowerHeight / size.y), false, true);
 					realLength = childPaper[0].Cut(pos, length);
-					childPaper[1].Init(new Vector3(size.x, b), new Vector2(uv0.x, uv0.y + (uv1.y - uv0.y) * a / size.y), uv1, false, true);
+					childPaper[1].Init(new Vector3(size.x, upperHeight), new Vector2(uv0.x, uv0.y + (uv1.y - uv0.y) * lowerHeight / size.y), uv1, false, true);
 					realLength = Mathf.Min(realLength, childPaper[1].Cut(pos, length));
 					
 					if (alwaysCutThrough) {
@@ -371,14 +370,14 @@ public class Paper : MonoBehaviour {
 		// top cuts.
 		if (addLength > 0) {
 			if (currentCutPos == CutPos.TopLeft) {
-				for (float ai = pos.x - addLength; ai <= pos.x; ai += 1.5f) {
+				for (float x = pos.x - addLength; x <= pos.x; x += 1.5f) {
 					GameObject ps = Instantiate(Resources.Load<GameObject>("Prefabs/CutParticle"));
-					ps.transform.position = new Vector3(ai, pos.y);
+					ps.transform.position = new Vector3(x, pos.y);
 				}
 			} else if (currentCutPos == CutPos.TopRight) {
-				for (float ai = pos.x; ai <= pos.x+addLength; ai += 1.5f) {
+				for (float x = pos.x; x <= pos.x+addLength; x += 1.5f) {
 					GameObject ps = Instantiate(Resources.Load<GameObject>("Prefabs/CutParticle"));
-					ps.transform.position = new Vector3(ai, pos.y);
+					ps.transform.position = new Vector3(x, pos.y);
 				}
 			}
 

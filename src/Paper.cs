@@ -251,7 +251,7 @@ public class Paper : MonoBehaviour {
 			transform.DOScale(new Vector3(1f, 1.5f, 1f), 0.3f)
 			.OnComplete(()=> {
 				transform.DOScale(new Vector3(1.3f, 0.8f, 1f), 0.3f).OnComplete(()=> {
-					transform.DOScale(new Vector3(1f, 1f, 1f), CutWidth);
+					transform.DOScale(new Vector3(1f, 1f, 1f), 0.2f);
 				});
 			});
 			
